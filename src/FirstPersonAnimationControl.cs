@@ -536,7 +536,7 @@ public class FirstPersonAnimationControl : MonoBehaviour
 		}
 	}	
 
-	void OnControllerCharacterHit (ControllerColliderHit hitType)
+	void OnControllerColliderHit (ControllerColliderHit hitType)
 	{
 		// Only contacts with layer 14 trigger the hit flash.
 		if(hitType.gameObject.layer == 14)

@@ -40,7 +40,7 @@ public class GameCenterManager : MonoBehaviour {
 										scoreNeedsUploading = value;
 	
 										// save scoreNeedsUploading to PlayerPrefs in case the app crashes before the score is reported
-										GameDataManager.Instance.SaveData(GameDataManager.PrefsDataType.ScoreUploadedState);
+										GameDataManager.Instance.SaveData(GameDataManager.PrefsDataType.ScoreUploadedState, value);
 									}
 								}
 
@@ -73,6 +73,7 @@ public class GameCenterManager : MonoBehaviour {
     // Try the login
 	public void			GameCenterLogin() {
 		gGameCenterLoginTries ++;
+		Social.localUser.Authenticate(ProcessLoginAuthentication);
 	}
 
 	/// <summary>
@@ -106,6 +107,9 @@ public class GameCenterManager : MonoBehaviour {
 	}
 
 	private void InitialiseLeaderboard(string leaderboardID, ILeaderboard lbName) {
+		leaderboard = Social.CreateLeaderboard();
+		leaderboard.id = leaderboardID;
+		leaderboard.LoadScores(result => CallbackPopulateLeaderboard(result, leaderboard));
 	}
 
 
@@ -131,6 +135,7 @@ public class GameCenterManager : MonoBehaviour {
 		yield return null;
 
 		Debug.Log("GameCenterManager.cs: PollRefreshLeaderboard() fn called - strLeaderboardID is " + strLeaderboardID);
+		Social.LoadScores(strLeaderboardID, CallbackRefreshLeaderboard);
 	}
 
 	private void 			CallbackRefreshLeaderboard (IScore[] scores) {
@@ -148,6 +153,7 @@ public class GameCenterManager : MonoBehaviour {
 		// check if we're logged in to game center
 		if (gUserLoggedIn) {
 			Debug.Log("GameCenterManager.cs: ReportGameScore() fn - Reporting score " + valueToUpload + " on leaderboard " + strLeaderboardID);
+			Social.ReportScore(valueToUpload, strLeaderboardID, CallbackReportScore);
 		} else {
 			Debug.Log("GameCenterManager.cs: ReportGameScore() fn - User not logged in ");
 		}
@@ -164,5 +170,6 @@ public class GameCenterManager : MonoBehaviour {
 	}
 
 	public void ShowLeaderboardUI() {
+		Social.ShowLeaderboardUI();
 	}
 }

@@ -16,8 +16,8 @@ public class HudManager : MonoBehaviour {
 	public GameObject gameStartCounterHUDGroup;
 	public GameObject goTouchControls;
 	
-	public HitFlash scriptHitFlash;
-	public HitFlash scriptStruggleFlash;
+	public StruggleFlash scriptHitFlash;
+	public StruggleFlash scriptStruggleFlash;
 	
 	
 	ScoreManager scoreManager;
