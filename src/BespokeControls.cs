@@ -41,6 +41,7 @@ public class BespokeControls : MonoBehaviour {
 	private Vector2 lookStartPosition;
 	private Vector2 lookLastPosition;
 	private float lookStartTime;
+	private Vector2 heldLook;
 
 	private int struggleSwipeCount;
 
@@ -97,6 +98,7 @@ public class BespokeControls : MonoBehaviour {
 					lookStartPosition = touch.position;
 					lookLastPosition = touch.position;
 					lookStartTime = Time.time;
+					heldLook = Vector2.zero;
 				}
 			}
 			else if (touch.fingerId == moveFingerId) {
@@ -110,8 +112,14 @@ public class BespokeControls : MonoBehaviour {
 				}
 			}
 			else if (touch.fingerId == lookFingerId) {
-				LookDelta += touch.position - lookLastPosition;
+				// A stroke turns the view only once it has been held too long to be a swipe, so a
+				// swipe does not swing the aim away from what it attacks.
+				heldLook += touch.position - lookLastPosition;
 				lookLastPosition = touch.position;
+				if (Time.time - lookStartTime >= MAX_SWIPE_TIME) {
+					LookDelta += heldLook;
+					heldLook = Vector2.zero;
+				}
 
 				if (touch.phase == TouchPhase.Ended) {
 					lookFingerId = NO_FINGER;

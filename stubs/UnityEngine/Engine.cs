@@ -24,6 +24,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			// Left-over objects compare equal to null, so the game's static Instances start afresh.
+			foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); components.Clear(); coroutines.Clear(); pendingDestroy.Clear();
 			scenes.Clear(); loadedScenes.Clear(); pendingLoad = null; building = null; frame = 0;
 		}
@@ -216,10 +218,10 @@ namespace UnityEngine
 				foreach (GameObject g in AllIn(go))
 				{
 					g.destroyed = true;
-					foreach (Component c in g.components) { c.destroyed = true; components.Remove(c); if (c is MonoBehaviour) ((MonoBehaviour)c).StopAllCoroutines(); }
-					objects.Remove(g);
+					foreach (Component c in g.components) { c.destroyed = true; RemoveRef(components, c); if (c is MonoBehaviour) ((MonoBehaviour)c).StopAllCoroutines(); }
+					RemoveRef(objects, g);
 				}
-				if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
+				if (go.transform.parent != null) RemoveRef(go.transform.parent.children, go.transform);
 			}
 			else if (o is Component)
 			{
@@ -227,10 +229,13 @@ namespace UnityEngine
 				if (c is Behaviour && ((Behaviour)c).enabled && c.gameObject.activeInHierarchy) Send(c, "OnDisable");
 				if (c is MonoBehaviour) ((MonoBehaviour)c).StopAllCoroutines();
 				c.destroyed = true;
-				c.gameObject.components.Remove(c);
-				components.Remove(c);
+				RemoveRef(c.gameObject.components, c);
+				RemoveRef(components, c);
 			}
 		}
+
+		// Removes by reference: a destroyed object equals every other destroyed one.
+		internal static void RemoveRef<T>(List<T> list, T item) where T : class { list.RemoveAll(x => ReferenceEquals(x, item)); }
 
 		internal static void FlushDestroy()
 		{

@@ -166,7 +166,7 @@ namespace UnityEngine
 			set
 			{
 				Vector3 p = position; Quaternion r = rotation;
-				if (parentTransform != null) parentTransform.children.Remove(this);
+				if (parentTransform != null) Engine.RemoveRef(parentTransform.children, this);
 				parentTransform = value;
 				if (value != null) value.children.Add(this);
 				position = p; rotation = r;
