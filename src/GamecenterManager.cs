@@ -77,8 +77,7 @@ public class GameCenterManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// On success the retry count goes back to zero; on failure it goes up as well as the increment
-	/// in GameCenterLogin.
+	/// On success the retry count goes back to zero; a failure keeps the try GameCenterLogin counted.
 	/// </summary>
 	private void 		ProcessLoginAuthentication (bool success) {
 		if (success) {
@@ -96,7 +95,6 @@ public class GameCenterManager : MonoBehaviour {
 			Debug.Log ("GameCenterManager.cs: ProcessLoginAuthentication() fn - Failed to authenticate");
 		
 			gUserLoggedIn = false;
-			gGameCenterLoginTries ++;
 		}
 	}
 

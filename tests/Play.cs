@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
@@ -19,15 +22,34 @@ static class Play
 		StandIn.Frame();
 	}
 
-	/// <summary>Menu, Play, then waits out the loading screen and the intro.</summary>
+	/// <summary>Menu, Play, then runs until the intro has handed over to the player.</summary>
 	public static void StartRound(string os = null)
 	{
 		Start(os);
-		Tap(GameMain.Instance.MenuCamera, "/MenuButtons/Play");
-		StandIn.Run(12f);
+		BeginRound();
 	}
 
+	/// <summary>Play on the menu, then runs until the intro has handed over to the player.</summary>
+	public static void BeginRound()
+	{
+		TapPlay();
+		Until(() => Player != null && Player.GetComponent<FPSController>().enabled, 15);
+	}
+
+	public static void TapPlay() { Tap(GameMain.Instance.MenuCamera, "/MenuButtons/Play"); }
+
 	public static void Frames(int count) { for (int i = 0; i < count; i++) StandIn.Frame(); }
+
+	/// <summary>Runs frames until the condition holds; false if it does not within the time.</summary>
+	public static bool Until(Func<bool> condition, float seconds)
+	{
+		for (int i = 0; i < seconds / StandIn.FrameTime; i++)
+		{
+			if (condition()) return true;
+			StandIn.Frame();
+		}
+		return condition();
+	}
 
 	/// <summary>Taps the button at this path where the given camera shows it.</summary>
 	public static void Tap(Camera camera, string path)
@@ -37,13 +59,45 @@ static class Play
 		Frames(2);
 	}
 
-	/// <summary>A quick right-side swipe by this many pixels.</summary>
+	/// <summary>Clicks the OnGUI control whose label starts so, where the last frame drew it.</summary>
+	public static void Click(string label)
+	{
+		Match m = Regex.Match(StandIn.Listing(), @"gui: \[" + Regex.Escape(label) + @"[^\]]*\] at \((\d+), (\d+)\)");
+		StandIn.Click(float.Parse(m.Groups[1].Value), float.Parse(m.Groups[2].Value));
+		Frames(1);
+	}
+
+	/// <summary>A quick right-side swipe by this many pixels, then the swing's time.</summary>
 	public static void Swipe(float dx, float dy)
 	{
 		StandIn.Drag(700, 300, 700 + dx, 300 + dy, 0.2f);
-		Frames(8);
+		Frames(30);
 	}
 
+	public static bool Shows(string line) { return StandIn.Listing().Split('\n').Contains(line); }
+
 	public static Camera Hud { get { return HudManager.Instance.HudCamera; } }
-	public static Transform Player { get { return GamePlayManager.Instance.PlayerTransform; } }
+	public static Transform Player { get { return GamePlayManager.Instance == null ? null : GamePlayManager.Instance.PlayerTransform; } }
+
+	public static GameObject[] Crawlers(string floor)
+	{
+		return Enumerable.Range(0, 24).Select(i => GameObject.Find("Crawler" + floor + "Floor" + i)).Where(c => c != null).ToArray();
+	}
+
+	/// <summary>Puts an object this far straight ahead of the player.</summary>
+	public static void InFront(GameObject thing, float distance)
+	{
+		Vector3 ahead = Player.forward;
+		ahead.y = 0;
+		thing.transform.position = Player.position + ahead.normalized * distance;
+	}
+
+	/// <summary>Stands the player here, facing the point.</summary>
+	public static void StandAt(Vector3 position, Vector3 facing)
+	{
+		Vector3 look = facing - position;
+		look.y = 0;
+		Player.position = position;
+		Player.rotation = Quaternion.LookRotation(look);
+	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity 4's Social API and its Game Center platform: a plain in-memory sign-in and
-// leaderboard service. Sign-in answers true unless the host switches it off.
+// leaderboard service. Sign-in and reports succeed unless the host switches the service off.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,7 +57,7 @@ namespace UnityEngine
 			public string userName { get { return "Player"; } }
 			public string id { get { return "G:1"; } }
 			public bool underage { get { return false; } }
-			public void Authenticate(Action<bool> callback) { authenticated = StandIn.SignInAllowed; callback(authenticated); }
+			public void Authenticate(Action<bool> callback) { authenticated = StandIn.SocialServiceUp; callback(authenticated); }
 		}
 
 		class Leaderboard : ILeaderboard
@@ -78,8 +78,9 @@ namespace UnityEngine
 		public static void LoadScores(string leaderboardID, Action<IScore[]> callback) { callback(Ranked(leaderboardID)); }
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
-			if (user.authenticated) reported.Add(new Score { leaderboardID = board, value = score, userID = user.id });
-			callback(user.authenticated);
+			bool accepted = user.authenticated && StandIn.SocialServiceUp;
+			if (accepted) reported.Add(new Score { leaderboardID = board, value = score, userID = user.id });
+			callback(accepted);
 		}
 		public static void ShowLeaderboardUI()
 		{

@@ -29,7 +29,8 @@ namespace UnityEngine
 		public static Action<string> Output = Console.WriteLine;
 		public static List<string> Printed = new List<string>();
 		public static bool QuitRequested;
-		public static bool SignInAllowed = true;
+		/// <summary>Whether the sign-in and leaderboard service answers; off, sign-in and reports fail.</summary>
+		public static bool SocialServiceUp = true;
 		public static IList<string> Sounds { get { return sounds; } }
 		public static IList<string> LoadedScenes { get { return Engine.loadedScenes; } }
 
@@ -45,7 +46,7 @@ namespace UnityEngine
 			Application.devicePlatform = RuntimePlatform.IPhonePlayer; SystemInfo.os = "iPhone OS 6.0";
 			PlayerPrefs.Load(null);
 			Random.rng = new System.Random();
-			Social.Reset(); SignInAllowed = true;
+			Social.Reset(); SocialServiceUp = true;
 			AudioListener.volume = 1;
 			GUI.clicks.Clear(); GUI.drawn.Clear();
 			sounds.Clear(); additiveLoads.Clear(); Printed.Clear(); fingers.Clear(); clicks.Clear(); touching.Clear();
