@@ -156,7 +156,7 @@ public static class Scenes
 	{
 		Box("GroundFloor", null, new Vector3(0, -0.5f, 0), new Vector3(24, 1, 24), Globals.LAYER_GROUND);
 		Box("UpperFloor", null, new Vector3(0, 2.75f, 6), new Vector3(24, 0.5f, 12), Globals.LAYER_GROUND);
-		for (int step = 1; step < 12; step++)
+		for (int step = 1; step <= 12; step++)
 			Box("Stairs" + step, null, new Vector3(9.5f, step * 0.125f, -6 + (step - 0.5f) * 0.5f), new Vector3(3, step * 0.25f, 0.5f), Globals.LAYER_GROUND);
 		Box("WallNorth", null, new Vector3(0, 3.5f, 12.25f), new Vector3(25, 7, 0.5f), Globals.LAYER_WALL);
 		Box("WallSouth", null, new Vector3(0, 3.5f, -12.25f), new Vector3(25, 7, 0.5f), Globals.LAYER_WALL);
