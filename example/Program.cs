@@ -47,6 +47,8 @@ public static class Program
 					case "quit": return;
 					default: Console.WriteLine(Usage); break;
 				}
+				// a level loaded by the command gets its loading frame before the next command
+				if (StandIn.LevelJustLoaded) Frames(1);
 			}
 			catch (IndexOutOfRangeException) { Console.WriteLine(Usage); }
 			catch (FormatException) { Console.WriteLine(Usage); }

@@ -33,6 +33,8 @@ namespace UnityEngine
 		public static bool SocialServiceUp = true;
 		public static IList<string> Sounds { get { return sounds; } }
 		public static IList<string> LoadedScenes { get { return Engine.loadedScenes; } }
+		/// <summary>True after a frame that ended by loading a level: the next frame is the load's, without input.</summary>
+		public static bool LevelJustLoaded { get; private set; }
 
 		internal static void Print(string line) { Printed.Add(line); Output(line); }
 
@@ -104,7 +106,10 @@ namespace UnityEngine
 		{
 			Engine.frame++;
 			Time.real += dt; Time.delta = dt * Time.scale; Time.now += Time.delta;
-			FeedTouches(dt);
+			bool loadFrame = LevelJustLoaded;
+			LevelJustLoaded = false;
+			if (loadFrame) Input.current = new Touch[0];
+			else FeedTouches(dt);
 
 			if (Time.delta > 0)
 			{
@@ -126,7 +131,8 @@ namespace UnityEngine
 			foreach (AudioSource a in Engine.Live<AudioSource>()) a.Advance(dt);
 			UpdateVisibility();
 
-			GUI.clicks.Clear(); GUI.clicks.AddRange(clicks); clicks.Clear();
+			GUI.clicks.Clear();
+			if (!loadFrame) { GUI.clicks.AddRange(clicks); clicks.Clear(); }
 			GUI.drawn.Clear();
 			foreach (MonoBehaviour b in Behaviours())
 				if (b.enabled && b.gameObject.activeInHierarchy && !b.destroyed) Engine.Send(b, "OnGUI");
@@ -139,12 +145,14 @@ namespace UnityEngine
 				object level = Engine.pendingLoad;
 				Engine.pendingLoad = null;
 				Engine.LoadScene(level, false);
+				LevelJustLoaded = true;
 			}
 			while (additiveLoads.Count > 0)
 			{
 				string name = additiveLoads[0];
 				additiveLoads.RemoveAt(0);
 				Engine.LoadScene(name, true);
+				LevelJustLoaded = true;
 			}
 		}
 
