@@ -97,7 +97,7 @@ public class RoundTests
 	{
 		Play.StartRound();
 		float start = Time.time;
-		Grabber grabber = GrabberManager.Instance.GetComponentsInChildren<Grabber>().FirstOrDefault() ?? Object.FindObjectOfType<Grabber>();
+		Grabber grabber = GameObject.Find("Grabber5G(Clone)").GetComponent<Grabber>();
 		Assert.True(Play.Until(() => grabber.currentAttackAnimation == Grabber.AnimationType.enter, 20));
 		Assert.InRange(Time.time - start, 10f, 19.5f);
 		bool grabberUpstairs = grabber.transform.position.y > 3f;

@@ -125,7 +125,7 @@ public class RuleTests
 	{
 		Play.StartRound();
 		QuietCrawlers();
-		Grabber grabber = UnityEngine.Object.FindObjectOfType<Grabber>();
+		Grabber grabber = GameObject.Find("Grabber5G(Clone)").GetComponent<Grabber>();
 		Action faceGrabber = () =>
 		{
 			Vector3 at = grabber.transform.position;

@@ -13,14 +13,13 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public int cullingMask = -1;
-		public static Camera main { get { return Engine.Live<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); } }
 		internal override void CopyFrom(Component s, Func<object, object> remap)
 		{
 			base.CopyFrom(s, remap);
 			Camera c = (Camera)s;
-			fieldOfView = c.fieldOfView; nearClipPlane = c.nearClipPlane; farClipPlane = c.farClipPlane; cullingMask = c.cullingMask; depth = c.depth;
+			fieldOfView = c.fieldOfView; nearClipPlane = c.nearClipPlane; farClipPlane = c.farClipPlane; cullingMask = c.cullingMask;
 		}
 		float TanHalf { get { return (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2); } }
 		float Aspect { get { return (float)Screen.width / Screen.height; } }
@@ -68,7 +67,6 @@ namespace UnityEngine
 		public int layer;
 		public WrapMode wrapMode;
 		public bool enabled;
-		public float length { get { return clip.length; } }
 		public float normalizedTime { get { return clip.length > 0 ? time / clip.length : 1f; } set { time = value * clip.length; } }
 	}
 
@@ -108,8 +106,6 @@ namespace UnityEngine
 			if (s == null) return;
 			s.enabled = true; s.weight = targetWeight;
 		}
-		public void Blend(string name) { Blend(name, 1f, 0.3f); }
-		public void CrossFade(string name) { Play(name); }
 
 		internal void Advance(float dt)
 		{
@@ -233,7 +229,6 @@ namespace UnityEngine
 			else if (mode == ForceMode.VelocityChange) velocity += force;
 			else velocity += force / mass * Time.deltaTime;
 		}
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		internal override void CopyFrom(Component s, Func<object, object> remap)
 		{
 			Rigidbody r = (Rigidbody)s;
@@ -244,10 +239,7 @@ namespace UnityEngine
 	public class ControllerColliderHit
 	{
 		public Collider collider;
-		public CharacterController controller;
-		public Vector3 point, normal, moveDirection;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public class CharacterController : Collider
@@ -255,7 +247,6 @@ namespace UnityEngine
 		public float height = 2f, radius = 0.5f, stepOffset = 0.5f;
 		public Vector3 center = Vector3.zero;
 		public Vector3 velocity { get; private set; }
-		public bool isGrounded { get; private set; }
 		internal override Vector3 LocalCenter { get { return center; } }
 		internal override Vector3 LocalSize { get { return new Vector3(radius * 2, height, radius * 2); } }
 		internal override void CopyFrom(Component s, Func<object, object> remap)
@@ -290,13 +281,12 @@ namespace UnityEngine
 				if (target.x >= min.x && target.x <= max.x && target.z >= min.z && target.z <= max.z && max.y <= feet + stepOffset && (ground == null || max.y > ground))
 					ground = max.y;
 			}
-			isGrounded = ground != null;
 			target.y = ground != null ? ground.Value - feetOffset : start.y + motion.y;
 			transform.position = target;
 			velocity = Time.deltaTime > 0 ? (target - start) / Time.deltaTime : Vector3.zero;
 			foreach (Collider c in others)
 				if (Overlaps(c, target, target.y + feetOffset - 0.05f))
-					Engine.SendToObject(gameObject, "OnControllerColliderHit", new ControllerColliderHit { collider = c, controller = this, point = c.WorldCenter, moveDirection = motion.normalized });
+					Engine.SendToObject(gameObject, "OnControllerColliderHit", new ControllerColliderHit { collider = c });
 		}
 
 		bool Overlaps(Collider c, Vector3 at, float feet)
@@ -308,7 +298,7 @@ namespace UnityEngine
 		}
 	}
 
-	public struct NavMeshHit { public Vector3 position; public float distance; public bool hit; }
+	public struct NavMeshHit { }
 
 	public class NavMeshAgent : Behaviour
 	{
@@ -322,7 +312,7 @@ namespace UnityEngine
 		public void Stop(bool stopUpdates) { Stop(); }
 		public void Resume() { stopped = false; }
 		// Nothing blocks the way on the stand-in's flat nav mesh.
-		public bool Raycast(Vector3 targetPosition, out NavMeshHit hit) { hit = new NavMeshHit { position = targetPosition }; return false; }
+		public bool Raycast(Vector3 targetPosition, out NavMeshHit hit) { hit = new NavMeshHit(); return false; }
 		internal void Advance(float dt)
 		{
 			Vector3 to = target - transform.position;

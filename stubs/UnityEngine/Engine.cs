@@ -321,12 +321,6 @@ namespace UnityEngine
 				if (!c.done && !c.stopped && c.yieldFrame < frame + (c.waitFor is WaitForEndOfFrame ? 1 : 0) && ready(c)) Step(c);
 		}
 
-		internal static IEnumerator Delayed(MonoBehaviour owner, string method, float time)
-		{
-			yield return new WaitForSeconds(time);
-			Send(owner, method);
-		}
-
 		internal static List<T> Live<T>() where T : Component
 		{
 			List<T> list = new List<T>();

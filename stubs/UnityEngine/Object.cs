@@ -27,23 +27,12 @@ namespace UnityEngine
 			GameObject clone = Engine.Clone(source, position, rotation);
 			return original is Component ? (Object)clone.GetComponent(original.GetType()) : clone;
 		}
-		public static Object Instantiate(Object original)
-		{
-			GameObject source = original is Component ? ((Component)original).gameObject : (GameObject)original;
-			return Instantiate(original, source.transform.position, source.transform.rotation);
-		}
 
 		public static void Destroy(Object obj) { if (obj) Engine.pendingDestroy.Add(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target is Component ? ((Component)target).gameObject : target as GameObject;
 			if (go) go.transform.root.gameObject.keepOnLoad = true;
-		}
-		public static T FindObjectOfType<T>() where T : Component
-		{
-			foreach (GameObject go in Engine.objects)
-				if (go.activeInHierarchy && go.GetComponent<T>() != null) return go.GetComponent<T>();
-			return null;
 		}
 	}
 
@@ -56,7 +45,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public GameObject gameObject { get { return this; } }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -85,7 +73,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() where T : class { foreach (Component c in components) if (c is T && !c.destroyed) return c as T; return null; }
 		public Component GetComponent(Type type) { foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
-		public Component GetComponent(string type) { foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c; return null; }
 		public T[] GetComponentsInChildren<T>() where T : class { return transform.GetComponentsInChildren<T>(); }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -143,7 +130,6 @@ namespace UnityEngine
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T[] GetComponentsInChildren<T>() where T : class { return transform.GetComponentsInChildren<T>(); }
 		public Camera camera { get { return gameObject.camera; } }
 		public Animation animation { get { return gameObject.animation; } }
@@ -153,7 +139,7 @@ namespace UnityEngine
 		public Renderer renderer { get { return gameObject.renderer; } }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		Transform parentTransform;
 		internal List<Transform> children = new List<Transform>();
@@ -173,9 +159,6 @@ namespace UnityEngine
 			}
 		}
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public Vector3 position
 		{
@@ -192,15 +175,9 @@ namespace UnityEngine
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 localScale { get { return Vector3.one; } set { } }
 
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 TransformPoint(Vector3 p) { return position + rotation * p; }
 		public Vector3 InverseTransformPoint(Vector3 p) { return Quaternion.Inverse(rotation) * (p - position); }
 		public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
-		public void Translate(Vector3 d) { position += rotation * d; }
-		public void LookAt(Vector3 target) { rotation = Quaternion.LookRotation(target - position); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 
 		public Transform Find(string path)
 		{
@@ -282,7 +259,6 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.ToArray()) if (c.methodName == methodName) Engine.StopCoroutine(c);
 		}
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) Engine.StopCoroutine(c); }
-		public void Invoke(string methodName, float time) { StartCoroutine(Engine.Delayed(this, methodName, time)); }
 		internal override void CopyFrom(Component source, Func<object, object> remap)
 		{
 			base.CopyFrom(source, remap);

@@ -18,7 +18,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		void Authenticate(Action<bool> callback);
-		bool authenticated { get; }
 		string userName { get; }
 		string id { get; }
 		bool underage { get; }
@@ -64,7 +63,7 @@ namespace UnityEngine
 		{
 			public string id { get; set; }
 			public IScore[] scores { get; private set; }
-			public void LoadScores(Action<bool> callback) { scores = Ranked(id); callback(localUser.authenticated); }
+			public void LoadScores(Action<bool> callback) { scores = Ranked(id); callback(user.authenticated); }
 		}
 
 		internal static List<IScore> reported = new List<IScore>();

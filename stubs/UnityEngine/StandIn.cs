@@ -14,7 +14,6 @@ namespace UnityEngine
 		{
 			public int id;
 			public Queue<KeyValuePair<TouchPhase, Vector2>> steps = new Queue<KeyValuePair<TouchPhase, Vector2>>();
-			public Vector2 last;
 		}
 
 		public const float FrameTime = 1f / 30f;
@@ -93,7 +92,6 @@ namespace UnityEngine
 		{
 			Finger f = new Finger { id = nextFinger++ };
 			f.steps.Enqueue(new KeyValuePair<TouchPhase, Vector2>(TouchPhase.Began, new Vector2(x, y)));
-			f.last = new Vector2(x, y);
 			fingers.Add(f);
 			return f;
 		}
@@ -109,7 +107,7 @@ namespace UnityEngine
 			bool loadFrame = LevelJustLoaded;
 			LevelJustLoaded = false;
 			if (loadFrame) Input.current = new Touch[0];
-			else FeedTouches(dt);
+			else FeedTouches();
 
 			if (Time.delta > 0)
 			{
@@ -158,14 +156,13 @@ namespace UnityEngine
 
 		static List<MonoBehaviour> Behaviours() { return Engine.components.OfType<MonoBehaviour>().ToList(); }
 
-		static void FeedTouches(float dt)
+		static void FeedTouches()
 		{
 			List<Touch> list = new List<Touch>();
 			foreach (Finger f in fingers.ToArray())
 			{
 				KeyValuePair<TouchPhase, Vector2> step = f.steps.Dequeue();
-				list.Add(new Touch { fingerId = f.id, phase = step.Key, position = step.Value, deltaPosition = step.Value - f.last, deltaTime = dt, tapCount = 1 });
-				f.last = step.Value;
+				list.Add(new Touch { fingerId = f.id, phase = step.Key, position = step.Value });
 				if (f.steps.Count == 0) fingers.Remove(f);
 			}
 			Input.current = list.ToArray();

@@ -10,8 +10,7 @@ namespace UnityEngine
 {
 	public struct RaycastHit
 	{
-		public Vector3 point, normal;
-		public float distance;
+		public Vector3 point;
 		public Collider collider;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
@@ -34,15 +33,12 @@ namespace UnityEngine
 				if (t >= 0 && t <= distance && t < best)
 				{
 					best = t;
-					hitInfo = new RaycastHit { collider = c, distance = t, point = origin + dir * t, normal = -dir };
+					hitInfo = new RaycastHit { collider = c, point = origin + dir * t };
 				}
 			}
 			return hitInfo.collider != null;
 		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, ~(1 << 2)); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit h; return Raycast(origin, direction, out h, distance, layerMask); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance); }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -51,9 +47,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; internal set; }
 		public Vector2 position { get; internal set; }
-		public Vector2 deltaPosition { get; internal set; }
-		public float deltaTime { get; internal set; }
-		public int tapCount { get; internal set; }
 		public TouchPhase phase { get; internal set; }
 	}
 
@@ -66,7 +59,6 @@ namespace UnityEngine
 		internal static DeviceOrientation orientation = DeviceOrientation.LandscapeLeft;
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static int touchCount { get { return current.Length; } }
-		public static Touch GetTouch(int index) { return current[index]; }
 		public static DeviceOrientation deviceOrientation { get { return orientation; } }
 	}
 
@@ -78,8 +70,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return delta; } }
 		public static float realtimeSinceStartup { get { return real; } }
 		public static float timeScale { get { return scale; } set { scale = value; } }
-		public static float fixedDeltaTime { get { return delta; } }
-		public static int frameCount { get { return Engine.frame; } }
 	}
 
 	public static class Screen
@@ -100,7 +90,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return devicePlatform; } }
 		public static bool genuineCheckAvailable { get { return false; } }
 		public static bool genuine { get { return true; } }
-		public static string loadedLevelName { get { return Engine.loadedScenes.FirstOrDefault(); } }
 		public static void LoadLevel(string name) { Engine.pendingLoad = name; Engine.pendingAdditive = false; }
 		public static void LoadLevel(int index) { Engine.pendingLoad = index; Engine.pendingAdditive = false; }
 		public static void LoadLevelAdditive(string name) { StandIn.additiveLoads.Add(name); }
@@ -131,12 +120,9 @@ namespace UnityEngine
 		}
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static int GetInt(string key, int defaultValue) { string v; int i; return values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static void SetInt(string key, int value) { Set(key, value.ToString()); }
 		public static string GetString(string key, string defaultValue) { string v; return values.TryGetValue(key, out v) ? v : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
 		public static void SetString(string key, string value) { Set(key, value); }
-		public static void Save() { }
 	}
 
 	public static class GUI
