@@ -141,7 +141,7 @@ public class RoundTests
 		Play.Frames(30);
 		Assert.True(Play.Shows("text: 0:58.9") || Play.Shows("text: 0:59.0") || Play.Shows("text: 0:58.8"));
 		Assert.True(Play.Until(() => GamePlayManager.Instance.EndOfGame, 60));
-		Play.Frames(1);
+		Play.Frames(5);
 		Assert.True(Play.Shows("text: Your time ran out!"));
 		Assert.True(Play.Shows("text: 000000"));
 		Assert.Equal(0f, Time.timeScale);
