@@ -18,7 +18,6 @@ namespace UnityEngine
 		internal static List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
 		internal static List<string> loadedScenes = new List<string>();
 		internal static object pendingLoad;
-		internal static bool pendingAdditive;
 		internal static int frame;
 		static Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 
@@ -100,18 +99,7 @@ namespace UnityEngine
 		{
 			if (IsPrefabPart(root) || building != null) return;
 			foreach (GameObject go in Hierarchy(root).ToList())
-			{
-				if (!go.activeInHierarchy) continue;
-				bool first = !go.awakeDone;
-				go.awakeDone = true;
-				foreach (Component c in go.components.ToArray())
-				{
-					PlayOnAwake(c);
-					if (!(c is MonoBehaviour) || !go.activeInHierarchy) continue;
-					if (first) Send(c, "Awake");
-					if (((Behaviour)c).enabled && go.activeInHierarchy && !c.destroyed) Send(c, "OnEnable");
-				}
-			}
+				if (go.activeInHierarchy) ActivateOne(go);
 		}
 
 		internal static void Deactivate(GameObject root)
@@ -139,14 +127,16 @@ namespace UnityEngine
 				if (!go.destroyed && !go.awakeDone && !IsPrefabPart(go) && go.activeInHierarchy) ActivateOne(go);
 		}
 
+		// Awake the first time an object becomes active, then OnEnable for its enabled scripts.
 		static void ActivateOne(GameObject go)
 		{
+			bool first = !go.awakeDone;
 			go.awakeDone = true;
 			foreach (Component c in go.components.ToArray())
 			{
 				PlayOnAwake(c);
 				if (!(c is MonoBehaviour) || !go.activeInHierarchy) continue;
-				Send(c, "Awake");
+				if (first) Send(c, "Awake");
 				if (((Behaviour)c).enabled && go.activeInHierarchy && !c.destroyed) Send(c, "OnEnable");
 			}
 		}

@@ -90,8 +90,8 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return devicePlatform; } }
 		public static bool genuineCheckAvailable { get { return false; } }
 		public static bool genuine { get { return true; } }
-		public static void LoadLevel(string name) { Engine.pendingLoad = name; Engine.pendingAdditive = false; }
-		public static void LoadLevel(int index) { Engine.pendingLoad = index; Engine.pendingAdditive = false; }
+		public static void LoadLevel(string name) { Engine.pendingLoad = name; }
+		public static void LoadLevel(int index) { Engine.pendingLoad = index; }
 		public static void LoadLevelAdditive(string name) { StandIn.additiveLoads.Add(name); }
 		public static void OpenURL(string url) { StandIn.Print("OpenURL: " + url); }
 		public static void Quit() { StandIn.QuitRequested = true; }
