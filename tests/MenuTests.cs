@@ -109,9 +109,7 @@ public class MenuTests
 		Play.BeginRound();
 		Play.InFront(Play.Crawlers("Gnd")[0], 1.5f);
 		Play.Swipe(0, 150);
-		Play.Until(() => GamePlayManager.Instance.EndOfGame, 70);
-		Play.Frames(2);
-		Play.Tap(Play.Hud, "/HudManager/PauseManager/EndOfGame/Exit");
+		Play.EndPage("Exit");
 		Play.Frames(2);
 		Assert.False(GameCenterManager.Instance.ScoreNeedsUploading);
 		Play.Click("High Scores");

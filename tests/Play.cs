@@ -38,6 +38,14 @@ static class Play
 
 	public static void TapPlay() { Tap(GameMain.Instance.MenuCamera, "/MenuButtons/Play"); }
 
+	/// <summary>Runs until the round ends, then presses Restart or Exit on the end page.</summary>
+	public static void EndPage(string button)
+	{
+		Until(() => GamePlayManager.Instance.EndOfGame, 70);
+		Frames(2);
+		Tap(Hud, "/HudManager/PauseManager/EndOfGame/" + button);
+	}
+
 	public static void Frames(int count) { for (int i = 0; i < count; i++) StandIn.Frame(); }
 
 	/// <summary>Runs frames until the condition holds; false if it does not within the time.</summary>

@@ -181,16 +181,12 @@ public class RoundTests
 		Play.StartRound();
 		Play.InFront(Play.Crawlers("Gnd")[0], 1.5f);
 		Play.Swipe(0, 150);
-		Play.Until(() => GamePlayManager.Instance.EndOfGame, 70);
-		Play.Frames(2);
-		Play.Tap(Play.Hud, "/HudManager/PauseManager/EndOfGame/Restart");
+		Play.EndPage("Restart");
 		Assert.Equal(100, ScoreManager.Instance.GetScore(0));
 		Assert.True(Play.Until(() => Play.Hud.enabled && !GamePlayManager.Instance.EndOfGame, 8));
 		Assert.Equal(0, ScoreManager.Instance.CurrentScore);
 
-		Play.Until(() => GamePlayManager.Instance.EndOfGame, 70);
-		Play.Frames(2);
-		Play.Tap(Play.Hud, "/HudManager/PauseManager/EndOfGame/Exit");
+		Play.EndPage("Exit");
 		Play.Frames(1);
 		Assert.Equal(new[] { Scenes.Menu }, StandIn.LoadedScenes);
 		Assert.Equal(new[] { 100, 0, 0 }, Enumerable.Range(0, 3).Select(ScoreManager.Instance.GetScore));
