@@ -53,6 +53,7 @@ public class GrabberManager : MonoBehaviour {
 	
 	
 	public void CleanUp() {		
+		StopCoroutine("PollRespawnGrabber");
 		scriptGrabber.CleanUp();
 	}	
 	

@@ -162,10 +162,15 @@ public class RoundTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Play.Shows("button: ButtonPause at (893, 576)"));
 
+		StandIn.Run(9f);
 		Play.Tap(Play.Hud, "/HudManager/PauseManager/PauseButtonGroup/Pause");
 		Play.Tap(Play.Hud, "/HudManager/PauseManager/PauseOptions/Restart");
 		Assert.True(Play.Until(() => GameIntroAnimation.Instance.gameObject.activeSelf, 1));
 		Assert.True(Play.Until(() => Play.Hud.enabled, 6));
+		float start = Time.time;
+		LODGroup grabber = GameObject.Find("Grabber5G(Clone)").GetComponent<LODGroup>();
+		Assert.True(Play.Until(() => grabber.enabled, 20));
+		Assert.InRange(Time.time - start, 10f, 19.5f);
 
 		Play.Tap(Play.Hud, "/HudManager/PauseManager/PauseButtonGroup/Pause");
 		Play.Tap(Play.Hud, "/HudManager/PauseManager/PauseOptions/Exit");
