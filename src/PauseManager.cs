@@ -89,9 +89,8 @@ public class PauseManager : MonoBehaviour
 			GameObject gameMusic = GameObject.Find("/GameMusic");
 			musicSource = gameMusic.GetComponent<AudioSource>();
 		}
-		// Music always starts muted and stopped here whatever MusicOn says; only the menu toggle
-		// unmutes and plays it.
-		musicSource.audio.mute = true;
+		// Music starts stopped here, and muted only when MusicOn is off.
+		musicSource.audio.mute = !GameOptions.MusicOn;
 		musicSource.Stop();
 		// Stored volume is on a 0–10 scale, e.g. 7 becomes 0.7.
 		musicSource.volume = GameOptions.MusicVolume / 10.0f;

@@ -15,7 +15,8 @@ public class RoundTests
 		Assert.True(Play.Shows("text: Score 000000"));
 		Assert.True(Play.Shows("text: 1:00.0"));
 		Play.Frames(2);
-		Assert.True(GameObject.Find("/GameMusic").GetComponent<AudioSource>().isPlaying);
+		AudioSource music = GameObject.Find("/GameMusic").GetComponent<AudioSource>();
+		Assert.True(music.isPlaying && !music.mute);
 		Assert.Equal(12, Play.Crawlers("Gnd").Length);
 		Assert.Equal(12, Play.Crawlers("Upper").Length);
 		Assert.True(MiniMapManager.Instance.GetComponent<Camera>().enabled);
