@@ -172,6 +172,7 @@ public class GameDataManager : MonoBehaviour
 			// read the scores
         	ReadData(PrefsDataType.Score);
         	ReadData(PrefsDataType.ScoreUploadedState);
+			GameCenterManager.Instance.ScoreNeedsUploading = scoreUploadedState;
 			
 			// The last score is only loaded while the uploaded flag is set; otherwise it starts at
 			// 0.

@@ -91,6 +91,8 @@ public class GameCenterManager : MonoBehaviour {
 			Debug.Log (userInfo);
 			gGameCenterLoginTries = 0;
 			gUserLoggedIn = true;
+			if (GameMain.Instance != null)
+				GameMain.Instance.IfRequiredUploadScore();
 		} else {
 			Debug.Log ("GameCenterManager.cs: ProcessLoginAuthentication() fn - Failed to authenticate");
 		

@@ -185,6 +185,20 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void AScorePendingFromAnEarlierRunIsReportedOnceSignInSucceeds()
+	{
+		string prefs = PrefsFile(new Dictionary<string, string> { { "_BGE_N1", "1" }, { "_RBSU_", "1" }, { "_RBLS_", "700" } });
+		Play.Start(prefs: prefs);
+		Play.Frames(1);
+		Play.Click("High Scores");
+		Assert.Equal(0, PlayerPrefs.GetInt("_RBSU_", 1));
+		Play.Frames(3);
+		Play.Click("High Scores");
+		Assert.Equal("Leaderboard: 700", StandIn.Printed.Last());
+		File.Delete(prefs);
+	}
+
+	[Fact]
 	public void ALeapThatMissesAPlayerWhoBacksAwayBouncesAndTheCrawlerGoesBackToIdle()
 	{
 		Play.StartRound();
