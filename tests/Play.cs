@@ -92,6 +92,12 @@ static class Play
 		return Enumerable.Range(0, 24).Select(i => GameObject.Find("Crawler" + floor + "Floor" + i)).Where(c => c != null).ToArray();
 	}
 
+	/// <summary>Takes every crawler but the one kept out of the round, so none comes at the player unasked.</summary>
+	public static void QuietCrawlers(GameObject keep = null)
+	{
+		foreach (GameObject crawler in Crawlers("Gnd").Concat(Crawlers("Upper"))) crawler.SetActive(crawler == keep);
+	}
+
 	/// <summary>Puts an object this far straight ahead of the player.</summary>
 	public static void InFront(GameObject thing, float distance)
 	{

@@ -73,13 +73,15 @@ public class RoundTests
 	{
 		Play.StartRound();
 		GameObject crawler = Play.Crawlers("Gnd")[0];
+		Play.QuietCrawlers(crawler);
 		Play.InFront(crawler, 0.5f);
 		Play.Frames(1);
 		Assert.True(HudManager.Instance.scriptHitFlash.enabled);
 
-		Play.InFront(crawler, 2f);
+		Play.InFront(crawler, 6f);
 		Crawler script = crawler.GetComponent<Crawler>();
-		Assert.True(Play.Until(() => script._state == Crawler.CrawlerState.AnticipatingAttacking, 10));
+		Assert.True(Play.Until(() => script._state == Crawler.CrawlerState.AnticipatingAttacking, 15));
+		Assert.True((crawler.transform.position - Play.Player.position).magnitude < 2.5f);
 		Assert.True(Play.Until(() => GamePlayManager.Instance.PlayerUnderAttack, 3));
 		Assert.True(GamePlayManager.Instance.ThirdPersonCamera.activeSelf);
 		Assert.True(GamePlayManager.Instance.ThirdPersonCharacterAnimation.IsPlaying("struggle"));
@@ -163,11 +165,13 @@ public class RoundTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Play.Shows("button: ButtonPause at (893, 576)"));
 
+		Play.QuietCrawlers();
 		StandIn.Run(9f);
 		Play.Tap(Play.Hud, "/HudManager/PauseManager/PauseButtonGroup/Pause");
 		Play.Tap(Play.Hud, "/HudManager/PauseManager/PauseOptions/Restart");
 		Assert.True(Play.Until(() => GameIntroAnimation.Instance.gameObject.activeSelf, 1));
 		Assert.True(Play.Until(() => Play.Hud.enabled, 6));
+		Play.QuietCrawlers();
 		float start = Time.time;
 		LODGroup grabber = GameObject.Find("Grabber5G(Clone)").GetComponent<LODGroup>();
 		Assert.True(Play.Until(() => grabber.enabled, 20));

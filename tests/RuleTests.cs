@@ -16,11 +16,6 @@ public class RuleTests
 		return path;
 	}
 
-	static void QuietCrawlers()
-	{
-		foreach (GameObject crawler in Play.Crawlers("Gnd").Concat(Play.Crawlers("Upper"))) crawler.SetActive(false);
-	}
-
 	[Fact]
 	public void TheHighScoreTableRanksANewScoreAmongEqualOnesAndStaysTenLong()
 	{
@@ -85,7 +80,7 @@ public class RuleTests
 	public void EachOfTheEightSwipeDirectionsSwingsItsOwnClip()
 	{
 		Play.StartRound();
-		QuietCrawlers();
+		Play.QuietCrawlers();
 		Vector2[] strokes = { new Vector2(0, 150), new Vector2(110, 110), new Vector2(150, 0), new Vector2(110, -110),
 			new Vector2(0, -150), new Vector2(-110, -110), new Vector2(-150, 0), new Vector2(-110, 110) };
 		List<string> clips = new List<string>();
@@ -102,7 +97,7 @@ public class RuleTests
 	public void SwingsSoundByWhatTheyHitAndEveryThirdJukeboxHitPlaysIt()
 	{
 		Play.StartRound();
-		QuietCrawlers();
+		Play.QuietCrawlers();
 		Play.StandAt(new Vector3(0, 0, -10), new Vector3(0, 0, -12));
 		Play.Swipe(0, 150);
 		Play.StandAt(new Vector3(-6, 0, -4.5f), new Vector3(-6, 0, -6));
@@ -124,7 +119,7 @@ public class RuleTests
 	public void AGrabberHitDuringEntryRecoilsAndAHitInAStageSendsItBackOne()
 	{
 		Play.StartRound();
-		QuietCrawlers();
+		Play.QuietCrawlers();
 		Grabber grabber = GameObject.Find("Grabber5G(Clone)").GetComponent<Grabber>();
 		Action faceGrabber = () =>
 		{
@@ -203,6 +198,7 @@ public class RuleTests
 	{
 		Play.StartRound();
 		GameObject crawler = Play.Crawlers("Gnd")[0];
+		Play.QuietCrawlers(crawler);
 		Crawler script = crawler.GetComponent<Crawler>();
 		Play.InFront(crawler, 2f);
 		Assert.True(Play.Until(() => script._state == Crawler.CrawlerState.AnticipatingAttacking, 10));

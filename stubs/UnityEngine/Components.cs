@@ -306,8 +306,9 @@ namespace UnityEngine
 		Vector3 target;
 		bool stopped;
 		public Vector3 velocity { get; private set; }
-		public Vector3 destination { get { return target; } set { target = value; } }
-		public bool SetDestination(Vector3 d) { target = d; return true; }
+		public Vector3 destination { get { return target; } set { SetDestination(value); } }
+		// As in Unity 4, a new destination resumes a stopped agent.
+		public bool SetDestination(Vector3 d) { target = d; stopped = false; return true; }
 		public void Stop() { stopped = true; velocity = Vector3.zero; }
 		public void Stop(bool stopUpdates) { Stop(); }
 		public void Resume() { stopped = false; }
