@@ -123,8 +123,8 @@ public class AudioController : MonoBehaviour {
 
 	public void StopMusic()
 	{		
-		// Need to stop the poll climax coroutine if it is playing
-		if(gameMusicAudioSource.clip == musicClimax && gameMusicAudioSource.isPlaying){
+		// Need to stop the poll climax coroutine if it is playing or paused by the jukebox
+		if(gameMusicAudioSource.clip == musicClimax){
 			StopCoroutine("PollClimax");
 		}
 		
@@ -205,10 +205,10 @@ public class AudioController : MonoBehaviour {
         yield return StartCoroutine(PollFadeIn(musicClimax));
 
         // Climax plays once; the wait below ends when it finishes, and main music comes back in a
-        // loop.
+        // loop. While the jukebox has it paused, the climax has not finished.
         gameMusicAudioSource.loop = false;
 		
-        while (gameMusicAudioSource.isPlaying) {
+        while (gameMusicAudioSource.isPlaying || jukeboxAudioSource.isPlaying) {
             yield return new WaitForSeconds(1.0f);
         }
 		    	

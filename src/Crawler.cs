@@ -321,7 +321,7 @@ public class Crawler : MonoBehaviour
             if (PlayerIsFarEnoughToLose())
             {
                 SetState(CrawlerState.Idle);
-                break;
+                yield break;
             }
 
             _navMeshAgent.SetDestination(_target.transform.position);

@@ -77,6 +77,10 @@ public class CrawlerManager : MonoBehaviour {
 	public void SpawnCrawlers() {
 		// Stops any running respawn loop first so a second call does not start a parallel one.
 		StopAllCoroutines();
+		// Cleared because StopAllCoroutines may have killed an activation pass before it reset its
+		// flag.
+		activatingGndFloorCrawlers = false;
+		activatingUpperFloorCrawlers = false;
 		
 		// Fills each floor to half the pool at random points, then hands over to the timed respawn
 		// loop.

@@ -88,7 +88,8 @@ public class FirstPersonAnimationControl : MonoBehaviour
 		if(!weaponHitAnimationInPlay)
 		{
 			Debug.Log("AnimationAttack: weaponHitAnimationInPlay is FALSE , attackDirection " + attackDirection);
-			StartCoroutine(PollAnimationAttack(attackDirection));
+			// Started by name so ResetFirstPersonAnimation can stop it.
+			StartCoroutine("PollAnimationAttack", attackDirection);
 		}
 		else
 		{

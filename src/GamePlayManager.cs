@@ -163,7 +163,8 @@ public class GamePlayManager : MonoBehaviour {
 
 		Debug.Log("GamePlayManager: DestroyLoadingScreen()");
 		// The loading screen is removed before crawlers spawn and the start sequence begins.
-		GameMain.Instance.DestroyLoadingScreen();
+		if (GameMain.Instance != null)								// null when the game scene is started directly
+			GameMain.Instance.DestroyLoadingScreen();
 
 		CrawlerManager.Instance.SpawnCrawlers();
 

@@ -304,8 +304,9 @@ public class Grabber : MonoBehaviour {
 			BlendOutCurrentAnimation();
 		}
 		
-		// Zeroed so BlendInAnimation fades recoil in from nothing.
+		// Zeroed and rewound so BlendInAnimation fades recoil in from nothing and from its start.
 		animation[strRecoil].weight = 0.0f;
+		animation.Rewind(strRecoil);
 		
 		// stop the Grabber climax music
 		StopCoroutine("PollPlayClimaxMusic");

@@ -131,7 +131,6 @@ public class MenuInput : MonoBehaviour {
 			swipeLastPositionX = touch.position.x;
 			currentRotationAngle = 0.0f;
 			swipeTouchID = touch.fingerId;
-			checkForHorizontalSwipe = true;
 			// A finger held still within 0.5 s of touching down is not yet treated as stationary.
 			touchStationaryTime = Time.time + MAX_STATIONARY_WAIT;
 		}
@@ -160,7 +159,7 @@ public class MenuInput : MonoBehaviour {
 		}
 
 		// check for touch ending or canceling
-		else if ((touch.phase == TouchPhase.Ended) || (touch.phase == TouchPhase.Canceled)) {					
+		else if (((touch.phase == TouchPhase.Ended) || (touch.phase == TouchPhase.Canceled)) && (swipeTouchID == touch.fingerId)) {					
 			StopHorizontalSwipe();
 		}
     }

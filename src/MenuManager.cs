@@ -340,7 +340,7 @@ public class MenuManager : MonoBehaviour {
 			swipeLength = 0;
 			swipeAngle = 0;
 		}
-		else if ((touch.phase == TouchPhase.Canceled) || (touch.phase == TouchPhase.Ended))
+		else if (((touch.phase == TouchPhase.Canceled) || (touch.phase == TouchPhase.Ended)) && (swipeTouchID == touch.fingerId))
 		{
 			StopHorizontalSwipe();
 		}

@@ -80,9 +80,9 @@ public class MiniMapManager : MonoBehaviour {
 		Vector3 tempPos = thisTransform.localPosition;
 		if (screenWidth > DEFAULT_X) {
 			// Screens wider than the 960 reference push the camera's local x out; e.g. at 1920
-			// wide, 0.5x + 1.0x = 1.5 times the original x. At 960 or narrower it is left as
+			// wide, 1.0x + 0.5x = 1.5 times the original x. At 960 or narrower it is left as
 			// placed.
-			tempPos.x = (thisTransform.localPosition.x / 2f) + ((screenWidth - DEFAULT_X)/ DEFAULT_X) * thisTransform.localPosition.x;
+			tempPos.x = thisTransform.localPosition.x + ((screenWidth - DEFAULT_X)/ DEFAULT_X) * thisTransform.localPosition.x / 2f;
 			thisTransform.localPosition = tempPos;
 		}
 

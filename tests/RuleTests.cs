@@ -94,7 +94,7 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void SwingsSoundByWhatTheyHitAndEveryThirdJukeboxHitPlaysIt()
+	public void SwingsSoundByWhatTheyHitAndEveryThirdJukeboxHitPlaysItOverThePausedClimax()
 	{
 		Play.StartRound();
 		Play.QuietCrawlers();
@@ -110,9 +110,13 @@ public class RuleTests
 		Play.Swipe(0, 150);
 		Play.Swipe(0, 150);
 		Assert.False(AudioController.Instance.jukeboxAudioSource.isPlaying);
+		AudioController.Instance.PlayClimax();
+		StandIn.Run(3f);
 		Play.Swipe(0, 150);
 		Assert.True(AudioController.Instance.jukeboxAudioSource.isPlaying);
+		StandIn.Run(3f);
 		Assert.False(AudioController.Instance.gameMusicAudioSource.isPlaying);
+		Assert.Equal("ClimaxTheme", AudioController.Instance.gameMusicAudioSource.clip.name);
 	}
 
 	[Fact]
@@ -133,6 +137,7 @@ public class RuleTests
 		float timer = GamePlayManager.Instance.ReadGameTimer;
 		Play.Swipe(0, 150);
 		Assert.True(Play.Until(() => grabber.currentAttackAnimation == Grabber.AnimationType.recoil, 2));
+		Assert.Equal(score, ScoreManager.Instance.CurrentScore);
 		Assert.True(Play.Until(() => ScoreManager.Instance.CurrentScore == score + 1000, 3));
 		Assert.Equal(timer + 15f, GamePlayManager.Instance.ReadGameTimer, 3);
 
@@ -206,5 +211,33 @@ public class RuleTests
 		Assert.True(Play.Until(() => script._state == Crawler.CrawlerState.Bouncing, 3));
 		Assert.True(GamePlayManager.Instance.IsInFirstPerson);
 		Assert.True(Play.Until(() => script._state == Crawler.CrawlerState.Idle, 3));
+	}
+
+	[Fact]
+	public void AResetDuringASwingEndsItSoTheNextSwingSwishesOnce()
+	{
+		Play.StartRound();
+		Play.QuietCrawlers();
+		StandIn.Drag(700, 300, 700, 450, 0.2f);
+		Assert.True(Play.Until(() => FirstPersonAnimationControl.Instance.weaponHitAnimationInPlay, 1));
+		FirstPersonAnimationControl.Instance.ResetFirstPersonAnimation();
+		Play.Frames(30);
+		Play.Swipe(0, 150);
+		Assert.Single(StandIn.Sounds, "Player: Swipe");
+	}
+
+	[Fact]
+	public void AChasingCrawlerThatLosesThePlayerGoesBackToIdle()
+	{
+		Play.StartRound();
+		GameObject crawler = Play.Crawlers("Gnd")[0];
+		Play.QuietCrawlers(crawler);
+		Crawler script = crawler.GetComponent<Crawler>();
+		Play.StandAt(new Vector3(0, 0, -8), Vector3.zero);
+		Play.InFront(crawler, 6f);
+		Assert.True(Play.Until(() => script._state == Crawler.CrawlerState.Chasing, 10));
+		Play.StandAt(new Vector3(10, 0, -11), Vector3.zero);
+		Assert.True(Play.Until(() => script._state != Crawler.CrawlerState.Chasing, 2));
+		Assert.Equal(Crawler.CrawlerState.Idle, script._state);
 	}
 }

@@ -246,11 +246,11 @@ namespace UnityEngine
 		internal List<Coroutine> coroutines = new List<Coroutine>();
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName)
+		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
-			MethodInfo m = Engine.FindMethod(GetType(), methodName, 0);
+			MethodInfo m = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
 			if (m == null) return new Coroutine { done = true };
-			object result = m.Invoke(this, null);
+			object result = m.Invoke(this, value == null ? null : new[] { value });
 			if (result is IEnumerator) return Engine.StartCoroutine(this, (IEnumerator)result, methodName);
 			return new Coroutine { done = true };
 		}
