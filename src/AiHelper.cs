@@ -3,9 +3,9 @@ using UnityEngine;
 public static class AiHelper
 {
     /// <summary>
-    /// Bit 11 is the only layer bit, so the ground raycast ignores every layer but layer 11.
+    /// The ground raycast ignores every layer but the ground's.
     /// </summary>
-    const int GROUND_MASK = 0x00000800;
+    const int GROUND_MASK = 1 << Globals.LAYER_GROUND;
 
     public static float GetGroundAltitudeAt(Vector3 startingPos)
     {

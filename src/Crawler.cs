@@ -104,9 +104,10 @@ public class Crawler : MonoBehaviour
         crawlerAsleep               = false;
         idleFromAwakeCount          = 0;
         isHighEndDevice             = GameMain.Instance.IsHighEndDevice;
-        // The aim mask covers layers 10 and 2; CrawlerHitPlayer counts only a hit on layer 10.
-        aimTargetMask               = (1 << 10);
-        aimTargetMask              |= (1 << 2);
+        // The aim mask covers the player and ignore-raycast layers; CrawlerHitPlayer counts only a
+        // hit on the player's.
+        aimTargetMask               = (1 << Globals.LAYER_PLAYER);
+        aimTargetMask              |= (1 << Globals.LAYER_IGNORE_RAYCAST);
 
         StopAllCoroutines();
     }
@@ -546,7 +547,7 @@ public class Crawler : MonoBehaviour
         if (didBoundingHit)
         {
             // Is this the player?
-            if (hitInfo.transform.gameObject.layer == 10)
+            if (hitInfo.transform.gameObject.layer == Globals.LAYER_PLAYER)
             {
                 hit = true;
             }
@@ -557,9 +558,9 @@ public class Crawler : MonoBehaviour
 
     void OnTriggerEnter(Collider colliderType)
     {
-        // The layer 12 test stands for a wall. Hitting one before the player is struck forces a
-        // bounce, though Attacking may still set its own outcome state.
-        if (!crawlerHitPlayer && colliderType.gameObject.layer == 12)
+        // Hitting a wall before the player is struck forces a bounce, though Attacking may still
+        // set its own outcome state.
+        if (!crawlerHitPlayer && colliderType.gameObject.layer == Globals.LAYER_WALL)
         {
             Debug.Log("Crawler: OnTriggerEnter() - WALL hit");
             SetState(CrawlerState.Bouncing);

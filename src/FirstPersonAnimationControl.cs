@@ -372,14 +372,13 @@ public class FirstPersonAnimationControl : MonoBehaviour
 				{
 					weaponCheckCalledCount++;
 					objectHit = weaponManager.DidWeaponHit(attackDirection, out enemyHit);
-					// Codes as logged: 12 wall, 13 grabber, 14 crawler, 20 glass, 21 wood, 22
-					// jukebox. Wall, glass and wood keep the check going; enemies and the jukebox
-					// end it for this swing.
+					// The code is the layer hit. Wall, glass and wood keep the check going;
+					// enemies and the jukebox end it for this swing.
 					if(objectHit > 0)
 					{
 						switch(objectHit)
 						{
-						case(12):
+						case(Globals.LAYER_WALL):
 							Debug.Log("FirstPersonAnimationControl: PollAnimationAttack() - HIT WALL");
 							// Each surface sound plays once per swing even when hit on several
 							// steps.
@@ -389,7 +388,7 @@ public class FirstPersonAnimationControl : MonoBehaviour
 							}
 							wallHit = true;
 							break;
-						case(13):
+						case(Globals.LAYER_GRABBER):
 							Debug.Log("FirstPersonAnimationControl: PollAnimationAttack() - Grabber HIT");
 							if(enemyHit != null)
 							{
@@ -403,7 +402,7 @@ public class FirstPersonAnimationControl : MonoBehaviour
 							grabberHit = true;
 							exitHitCheck = true;
 							break;
-						case(14):
+						case(Globals.LAYER_CRAWLER):
 
 							// A crawler met after a wall, glass or wood in the same swing is not
 							// killed or scored.
@@ -431,7 +430,7 @@ public class FirstPersonAnimationControl : MonoBehaviour
 
 							exitHitCheck = true;
 							break;
-						case(20):
+						case(Globals.LAYER_GLASS):
 							Debug.Log("FirstPersonAnimationControl: PollAnimationAttack() - HIT GLASS");
 							if(!glassHit)
 							{
@@ -440,7 +439,7 @@ public class FirstPersonAnimationControl : MonoBehaviour
 							}
 							glassHit = true;
 							break;
-						case(21):
+						case(Globals.LAYER_WOOD):
 							Debug.Log("FirstPersonAnimationControl: PollAnimationAttack() - HIT WOOD");
 							if(!woodHit)
 							{
@@ -449,7 +448,7 @@ public class FirstPersonAnimationControl : MonoBehaviour
 							woodHit = true;
 							break;
 
-						case(22):
+						case(Globals.LAYER_JUKEBOX):
 							Debug.Log("FirstPersonAnimationControl: PollAnimationAttack() - HIT JUKEBOX");
 							gamePlayManager.JukeBoxHitCount ++;
 							// Every third jukebox hit plays the jukebox and resets the count.
@@ -539,8 +538,8 @@ public class FirstPersonAnimationControl : MonoBehaviour
 
 	void OnControllerColliderHit (ControllerColliderHit hitType)
 	{
-		// Only contacts with layer 14 trigger the hit flash.
-		if(hitType.gameObject.layer == 14)
+		// Only contacts with a crawler trigger the hit flash.
+		if(hitType.gameObject.layer == Globals.LAYER_CRAWLER)
 		{
 			PlayHitPlayerEffect();		
 		}

@@ -15,9 +15,6 @@ public class Globals : MonoBehaviour {
 	public const int LAYER_CRAWLER				= 14;
 	public const int LAYER_TOUCH_CONTROLS		= 15;
 	public const int LAYER_CRAWLER_HIDEOUT		= 16;
-	/// <summary>
-	/// Layer 17; MenuInput's buttonLayerMask of 131072 is 1 &lt;&lt; 17, the bit for this layer.
-	/// </summary>
 	public const int LAYER_BUTTON               = 17;
 	public const int LAYER_THIRD_PERSON         = 18;
     public const int LAYER_WEAPON               = 19;

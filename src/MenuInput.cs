@@ -18,7 +18,7 @@ public class MenuInput : MonoBehaviour {
 	public bool messageBoxOpen = false;
 
 	// Layer Masks
-	private int buttonLayerMask = 131072;
+	private int buttonLayerMask = 1 << Globals.LAYER_BUTTON;
 
 	// Raycast Hits
 	private RaycastHit hit;

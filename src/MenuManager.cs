@@ -11,9 +11,9 @@ public class MenuManager : MonoBehaviour {
 
 	private const int BUTTON_RAYCAST_DEPTH = 10;
 	/// <summary>
-	/// Button raycasts only hit objects on layer 17.
+	/// Button raycasts only hit objects on the button layer.
 	/// </summary>
-	private int buttonLayerMask = 1 << 17;
+	private int buttonLayerMask = 1 << Globals.LAYER_BUTTON;
 	/// <summary>
 	/// -1 means no finger currently owns the swipe.
 	/// </summary>

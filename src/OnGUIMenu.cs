@@ -5,9 +5,9 @@ public class OnGUIMenu : MonoBehaviour {
 	public static OnGUIMenu Instance {get; private set;}
 
 	/// <summary>
-	/// Only colliders on layer 17 count as buttons; a touch on one cancels any swipe in progress.
+	/// Only colliders on the button layer count as buttons; a touch on one cancels any swipe in progress.
 	/// </summary>
-	private int buttonLayerMask = 1 << 17;			// any raycast gameobject on this layer (17th bit from right starting at 0) should attempt to register hit
+	private int buttonLayerMask = 1 << Globals.LAYER_BUTTON;			// any raycast gameobject on this layer should attempt to register hit
 	private const int BUTTON_RAYCAST_DEPTH = 10;
 	private const float NEXT_ORIENTATION_CHECK_TIME = 1f;
 	private const float DISPLAY_LIST_REFRESH_TIME = 1f;

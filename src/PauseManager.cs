@@ -48,10 +48,10 @@ public class PauseManager : MonoBehaviour
 	private const int SPRITE_BUTTON_RESUME = 1;
 
 	/// <summary>
-	/// Only colliders on layer 17 are hit by the menu raycasts, so menu buttons must sit on that
-	/// layer.
+	/// Only colliders on the button layer are hit by the menu raycasts, so menu buttons must sit on
+	/// that layer.
 	/// </summary>
-	private int buttonLayerMask = 1 << 17; //LayerButton
+	private int buttonLayerMask = 1 << Globals.LAYER_BUTTON;
 	private int RAYCAST_DEPTH = 10;
 
 	private Color pauseFadeOutScreenColor = new Color(0.0f , 0.0f , 0.0f , 0.5f);
