@@ -10,9 +10,6 @@ using UnityEngine.SocialPlatforms.GameCenter;
  * ---------------------------------------------------------------*/
 public class GameCenterManager : MonoBehaviour {
 
-	/// <summary>
-	/// Not read here; the menu checks its own literal 2.
-	/// </summary>
 	public const int MAX_LOGIN_ATTEMPTS = 2;
 
     public static GameCenterManager Instance

@@ -81,13 +81,13 @@ public class GamePlayManager : MonoBehaviour {
 	}
 
 	public bool IsPlayerOnGroundFloor {
-		// Heights between 1.5 and 2.2 count as neither floor, so both properties can be false at
-		// once.
-		get { return playerTransform.position.y < 1.5f;	}
+		// Heights between the two minimap thresholds count as neither floor, so both properties
+		// can be false at once.
+		get { return playerTransform.position.y < MiniMapManager.MINI_MAP_PLAYER_DOWNSTAIRS_Y_REF;	}
 	}
 
 	public bool IsPlayerOnUpperFloor {
-		get { return playerTransform.position.y > 2.2f; }
+		get { return playerTransform.position.y > MiniMapManager.MINI_MAP_PLAYER_UPSTAIRS_Y_REF; }
 	}
 
 

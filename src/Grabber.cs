@@ -268,15 +268,15 @@ public class Grabber : MonoBehaviour {
 		}
 		
 		// notify the Player to head upstairs if the Grabber is near the demon head
-		if (thisTransform.position.y > 3.0f) {
-			if (targetTransform.position.y < 1.5f) {
+		if (thisTransform.position.y > MiniMapManager.MINI_MAP_GRABBER_UPSTAIRS_Y_REF) {
+			if (targetTransform.position.y < MiniMapManager.MINI_MAP_PLAYER_DOWNSTAIRS_Y_REF) {
 				// Grabber on 2nd floor, head on 1st floor
 				// tell Player to head up the stairs - to the 2nd floor
 				Debug.Log("Grabber: PollAnimationEnter - MiniMapManager.Instance.DisplayHeadUpstairs() ");
 				MiniMapManager.Instance.DisplayHeadUpstairs();
 			}
-		} else if (thisTransform.position.y < 2.0f) {
-			if (targetTransform.position.y > 2.2f) {
+		} else if (thisTransform.position.y < MiniMapManager.MINI_MAP_GRABBER_DOWNSTAIRS_Y_REF) {
+			if (targetTransform.position.y > MiniMapManager.MINI_MAP_PLAYER_UPSTAIRS_Y_REF) {
 				// Grabber on 1st floor, head on 2nd floor
 				// tell Player to head down the stairs - to the 1st floor
 				Debug.Log("Grabber: PollAnimationEnter - MiniMapManager.Instance.DisplayHeadDownstairs() ");

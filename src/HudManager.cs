@@ -124,14 +124,14 @@ public class HudManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Sets the game timer to sixty seconds from now and redraws the remaining time every 0.3
+	/// Sets the game timer to one round's length from now and redraws the remaining time every 0.3
 	/// seconds until it reaches zero.
 	/// </summary>
 	IEnumerator RefreshTimerDisplay()
 	{
 		bool timerExpired = false;
 
-		gamePlayManager.SetGameTimer = Time.time + 60f;
+		gamePlayManager.SetGameTimer = Time.time + GamePlayManager.GAME_TIMER;
 		while(!timerExpired)
 		{
 			float gameTime = gamePlayManager.ReadGameTimer - Time.time;

@@ -90,10 +90,8 @@ public class MiniMapManager : MonoBehaviour {
 		// after the width adjustment above.
 		upperFloorPosition = gndFloorPosition = thisTransform.position;
 
-		// Same values as MINI_MAP_GND_FLOOR_POS_Y and MINI_MAP_UPPER_FLOOR_POS_Y; change them
-		// together.
-		gndFloorPosition.y = 3f;
-		upperFloorPosition.y = 6f;
+		gndFloorPosition.y = MINI_MAP_GND_FLOOR_POS_Y;
+		upperFloorPosition.y = MINI_MAP_UPPER_FLOOR_POS_Y;
 
 		Debug.Log("MiniMapManager: Awake - calling Initialise() ");
 		Initialise();

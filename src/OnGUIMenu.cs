@@ -57,7 +57,7 @@ public class OnGUIMenu : MonoBehaviour {
 			GameMain.Instance.Initialise();
 		}
 		checkForHorizontalSwipe = false;
-		lastOrientationCheck = Time.time + 1f;
+		lastOrientationCheck = Time.time + NEXT_ORIENTATION_CHECK_TIME;
 
 		// display the current selected character
 		EnableHorizontalSwipe(true, ShowCharacter.Instance.CurrentSelectedCharacter);
@@ -104,10 +104,10 @@ public class OnGUIMenu : MonoBehaviour {
 			swipeTouchID = touch.fingerId;
 			checkForHorizontalSwipe = true;
 
-			touchStationaryTime = Time.time + 0.5f;
+			touchStationaryTime = Time.time + MAX_STATIONARY_WAIT;
 		}
 		else if (touch.phase == TouchPhase.Moved && swipeTouchID == touch.fingerId) {
-			touchStationaryTime = Time.time + 0.5f;
+			touchStationaryTime = Time.time + MAX_STATIONARY_WAIT;
 			// Moving left gives a positive length, taken as rotating towards the right; e.g. 540
 			// to 500 is 40 px, scaled to 20.
 			swipeLength = (swipeLastPositionX - touch.position.x);
@@ -122,7 +122,7 @@ public class OnGUIMenu : MonoBehaviour {
 			swipeAngle = swipeLength;
 		}
 		else if (touchStationaryTime < Time.time && touch.phase == TouchPhase.Stationary && swipeTouchID == touch.fingerId) {
-			touchStationaryTime = Time.time + 0.5f;
+			touchStationaryTime = Time.time + MAX_STATIONARY_WAIT;
 			toRotation = objectToRotate.transform.localRotation;			// stop the rotation when the swipe no longer moves for smoothness
 			swipeLength = swipeAngle = 0f;
 		}
@@ -230,9 +230,9 @@ public class OnGUIMenu : MonoBehaviour {
 
 		if(GUI.Button(new Rect(20,300,160,50), "High Scores")) {        
 			if (!GameCenterManager.Instance.gUserLoggedIn) {
-				// Allows at most two login attempts from this button; the count resets only after
-				// a successful login.
-				if (GameCenterManager.Instance.gGameCenterLoginTries < 2) {
+				// Allows at most MAX_LOGIN_ATTEMPTS login attempts from this button; the count
+				// resets only after a successful login.
+				if (GameCenterManager.Instance.gGameCenterLoginTries < GameCenterManager.MAX_LOGIN_ATTEMPTS) {
 					GameCenterManager.Instance.GameCenterLogin();
 				}
 			} else {
