@@ -11,7 +11,7 @@ public class Crawler : MonoBehaviour
     const float JUMP_HIT_TEST_PLAYER_FACTOR         = 0.5f;
     const float MASS                                = 5.0f;
     const float CHECK_AGAIN_SEEN_TIME               = 2.0f;
-    const float PAUSE_WHEN_CANNOT_SEE_TARGET         = 0.2f;
+    const float ANTICIPATION_SOUND_TIME             = 0.2f;
     const float IDLE_PAUSE_MIN                      = 4.0f;
     const float IDLE_PAUSE_MAX                      = 7.0f;
     const float INTERVAL_BETWEEN_ROAMING_CHECKS     = 0.5f;
@@ -410,9 +410,8 @@ public class Crawler : MonoBehaviour
         BlendOutCurrentAnimation();
         BlendInAnimation(AnimationType.Anticipation, STOPPING_DISTANCE);
 
-        // PAUSE_WHEN_CANNOT_SEE_TARGET is used here as the clip progress point, 20 percent
-        // through, at which the anticipation sound plays.
-        while (base.animation[strAnticipation].normalizedTime < PAUSE_WHEN_CANNOT_SEE_TARGET)
+        // The anticipation sound plays 20 percent through the clip.
+        while (animation[strAnticipation].normalizedTime < ANTICIPATION_SOUND_TIME)
         {
             AiHelper.RotateTowardsIn2D(thisTransform, _target.transform.position, ROTATION_SPEED);
             yield return null;
@@ -556,11 +555,11 @@ public class Crawler : MonoBehaviour
         return hit;
     }
 
-    void OnTriggerEnter(Collider colliderType)
+    void OnTriggerEnter(Collider other)
     {
         // Hitting a wall before the player is struck forces a bounce, though Attacking may still
         // set its own outcome state.
-        if (!crawlerHitPlayer && colliderType.gameObject.layer == Globals.LAYER_WALL)
+        if (!crawlerHitPlayer && other.gameObject.layer == Globals.LAYER_WALL)
         {
             Debug.Log("Crawler: OnTriggerEnter() - WALL hit");
             SetState(CrawlerState.Bouncing);
@@ -790,10 +789,9 @@ public class Crawler : MonoBehaviour
     bool ReachedDestination()
     {
         // The distance is measured to the agent destination, so it includes any height difference.
-        var vectorToPlayer              = _navMeshAgent.destination - thisTransform.position;
-        var distanceSquared = vectorToPlayer.sqrMagnitude;
+        var vectorToDestination         = _navMeshAgent.destination - thisTransform.position;
 
-        return (distanceSquared <= ROAM_TARGET_REACHED_RANGE_SQUARED);
+        return (vectorToDestination.sqrMagnitude <= ROAM_TARGET_REACHED_RANGE_SQUARED);
     }
 
     bool IsComplete(string animationName)

@@ -105,7 +105,7 @@ public class CrawlerManager : MonoBehaviour {
 	/// when the pool is built.
 	/// </summary>
 	public void CleanUpDeadCrawler(Transform crawler) {
-		tempScriptCrawler = crawler.GetComponent<Crawler>() as Crawler;
+		tempScriptCrawler = crawler.GetComponent<Crawler>();
 		tempScriptCrawler.Cleanup();
 		bool groundFloor = tempScriptCrawler.wayPointsOnGndFloor;
 		
@@ -298,7 +298,7 @@ public class CrawlerManager : MonoBehaviour {
 			tempGameObject.name = "CrawlerGndFloor" + i;
 			
 			// defaults to true when Prefab is made - but let's make sure just in case
-			scriptCrawler[i] = tempGameObject.GetComponent<Crawler>() as Crawler;
+			scriptCrawler[i] = tempGameObject.GetComponent<Crawler>();
 			scriptCrawler[i].enabled = true;
 			
 			scriptCrawler[i].crawlerWaypoints = gndFloorWaypoints;
@@ -314,7 +314,7 @@ public class CrawlerManager : MonoBehaviour {
 			tempGameObject = Instantiate(crawlerPrefab, resetPosition, crawlerPrefab.transform.rotation) as GameObject;
 			tempGameObject.name = "CrawlerUpperFloor" + i;
 			
-			scriptCrawler[i] = tempGameObject.GetComponent<Crawler>() as Crawler;
+			scriptCrawler[i] = tempGameObject.GetComponent<Crawler>();
 			scriptCrawler[i].enabled = true;
 			
 			scriptCrawler[i].crawlerWaypoints = upperFloorWaypoints;

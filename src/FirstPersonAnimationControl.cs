@@ -536,10 +536,10 @@ public class FirstPersonAnimationControl : MonoBehaviour
 		}
 	}	
 
-	void OnControllerColliderHit (ControllerColliderHit hitType)
+	void OnControllerColliderHit (ControllerColliderHit hit)
 	{
 		// Only contacts with a crawler trigger the hit flash.
-		if(hitType.gameObject.layer == Globals.LAYER_CRAWLER)
+		if(hit.gameObject.layer == Globals.LAYER_CRAWLER)
 		{
 			PlayHitPlayerEffect();		
 		}

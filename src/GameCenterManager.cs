@@ -57,7 +57,7 @@ public class GameCenterManager : MonoBehaviour {
 		// Instance always keeps the original.
 		if (instance == null) {
 			instance = this;
-			DontDestroyOnLoad(this as GameCenterManager);
+			DontDestroyOnLoad(this);
 		} else {
 			Destroy(gameObject);
 		}
