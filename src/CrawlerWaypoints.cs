@@ -14,7 +14,7 @@ public class CrawlerWaypoints : MonoBehaviour {
 	}
 	
 	private void FindWayPoints() {
-		Debug.Log("Crawler: FindRagdollPhysicsComponents - collecting ragdoll rigidbodies and colliders");
+		Debug.Log("CrawlerWaypoints: FindWayPoints - collecting waypoints");
 										
 		// GetComponentsInChildren includes this object's own Transform, at index 0.
 		crawlerWaypoints = transform.GetComponentsInChildren<Transform>();		

@@ -145,14 +145,14 @@ public class GameCenterManager : MonoBehaviour {
 		// Set before the login check, so the score stays marked pending even when the user is not
 		// logged in.
 		ScoreNeedsUploading = true; // this is reset in the callback
-		Debug.Log("GameCenterManager.cs: ReportGameScore() fn - valueToUpload is " + valueToUpload);
+		Debug.Log("GameCenterManager.cs: ReportLastGameScore() fn - valueToUpload is " + valueToUpload);
 
 		// check if we're logged in to game center
 		if (gUserLoggedIn) {
-			Debug.Log("GameCenterManager.cs: ReportGameScore() fn - Reporting score " + valueToUpload + " on leaderboard " + strLeaderboardID);
+			Debug.Log("GameCenterManager.cs: ReportLastGameScore() fn - Reporting score " + valueToUpload + " on leaderboard " + strLeaderboardID);
 			Social.ReportScore(valueToUpload, strLeaderboardID, CallbackReportScore);
 		} else {
-			Debug.Log("GameCenterManager.cs: ReportGameScore() fn - User not logged in ");
+			Debug.Log("GameCenterManager.cs: ReportLastGameScore() fn - User not logged in ");
 		}
 	}
 
@@ -160,7 +160,7 @@ public class GameCenterManager : MonoBehaviour {
 		if(success) {
 			// Stays true on failure, keeping the score pending for a later report.
 			ScoreNeedsUploading = false;
-			Debug.Log("GameCenterManager.cs: CallbackReportScore() fn - GameCenterManager.cs: CallbackReportScore() fn - Reported score successfully");
+			Debug.Log("GameCenterManager.cs: CallbackReportScore() fn - Reported score successfully");
 		} else {
 			Debug.Log("GameCenterManager.cs: CallbackReportScore() fn - Failed to report score");
 		}

@@ -413,12 +413,12 @@ public class GameDataManager : MonoBehaviour
 	{
 		// A missing key reads as low quality.
 		QualitySettingHigh = PlayerPrefs.GetInt (strPLAYERPREF_QUALITY, 0) > 0 ? true : false;
-		Debug.Log ("GameDataManager.cs: ReadLastScore() fn called - QualitySetting is " + QualitySettingHigh);
+		Debug.Log ("GameDataManager.cs: ReadQualitySetting() fn called - QualitySetting is " + QualitySettingHigh);
 	}
 	
 	void SaveQualitySetting()
 	{
-		Debug.Log ("GameDataManager.cs: SaveLastScore() fn called - QualitySetting is " + QualitySettingHigh);
+		Debug.Log ("GameDataManager.cs: SaveQualitySetting() fn called - QualitySetting is " + QualitySettingHigh);
 		PlayerPrefs.SetInt (strPLAYERPREF_QUALITY, QualitySettingHigh ? 1 : 0);
 	}
 	
